@@ -21,6 +21,7 @@ namespace DiagHead
         private string sSystemIP = string.Empty;
         private string sNetworkMask = string.Empty;
         private string sGateway = string.Empty;
+        private string sNetworkPrefix = string.Empty;
 
         private bool bRunning = false;
         private bool bConnected = false;
@@ -71,6 +72,10 @@ namespace DiagHead
             if ( ob == null || ((int)ob < 0 || (int)ob > 999) )
                 key.SetValue("Version", 999);
             HeadParams.iVersion = (int)key.GetValue("Version", 999);
+
+            if (key.GetValue("NetworkPrefix") == null)
+                key.SetValue("NetworkPrefix", "192.168.68.");
+            sNetworkPrefix = (string)key.GetValue("NetworkPrefix", "192.168.68.");
         }
 
         private void SaveSettings()
@@ -106,7 +111,7 @@ namespace DiagHead
                     String[] sGW = (String[])mo["DefaultIPGateway"];
                     for ( int i = 0 ; i < sIP.Length ; i ++ )
                     {
-                        if (sIP[i].Contains("192.168.68."))
+                        if (sIP[i].Contains(sNetworkPrefix))
                         {
                             sSystemIP = sIP[i];
                             if (sSubnet != null)
@@ -125,7 +130,7 @@ namespace DiagHead
                     }
                 }
                 if (sSystemIP == "")
-                    throw new Exception("No enabled adapter with IP \"192.168.68.\" found!");
+                    throw new Exception("No enabled adapter with IP \"" + sNetworkPrefix + "\" found!");
 
                 bConnected = false;
                 UDPWorker.RunWorkerAsync(this);
@@ -236,8 +241,9 @@ namespace DiagHead
             {
                 if (UDPSocket != null)
                 {
-                    UDPSocket.Close();
+                    Socket socket = UDPSocket;
                     UDPSocket = null;
+                    socket.Close();
                 }
             }
         }
@@ -393,8 +399,9 @@ namespace DiagHead
                 {
                     LogList.Invoke(new LogListDelegate(AddLogList), "Closed TCP connection to host " + UDPRemote.Address.ToString());
                     bConnected = false;
-                    TCPSocket.Close();
+                    Socket socket = TCPSocket;
                     TCPSocket = null;
+                    socket.Close();
                     UDPRemote = new IPEndPoint(IPAddress.Broadcast, 1110);
                 }
                 if (UDPMTSocket != null)
@@ -450,7 +457,7 @@ namespace DiagHead
                 case (int)eCommands.CMD_MT_ACTIVATEMESTECHNIC:
                     LogList.Invoke(new LogListDelegate(AddLogList), "Received CMD_MT_ACTIVATEMESTECHNIC");
                     UDPMTSocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-                    LogList.Invoke(new LogListDelegate(AddLogList), "Received RES_ACTIVATEMESTECHNIC");
+                    LogList.Invoke(new LogListDelegate(AddLogList), "Sending RES_ACTIVATEMESTECHNIC");
                     TCPSocket.Send(CommandsClass.MakeCmd(HeadParams.HeadType, (int)eRespCommands.RESP_ACTIVATEMESTECHNIC,
                         "", CommandsClass.GetCmdRespActivateMT(0)));
                     break;
