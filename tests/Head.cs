@@ -1,11 +1,9 @@
 using System;
-using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Windows.Forms;
-using DiagHead;
 using DiagHost;
 using Microsoft.Win32;
 using Xunit;
