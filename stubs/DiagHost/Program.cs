@@ -45,7 +45,7 @@ namespace DiagHost
             while (true)
             {
                 EndPoint from = new IPEndPoint(IPAddress.Any, 0);
-                int len = socket.ReceiveFrom(buf, ref from);
+                socket.ReceiveFrom(buf, ref from);
                 head = ((IPEndPoint)from).Address;
                 if (Print("UDP " + socket.LocalEndPoint + " from " + from, buf) == (int)eCommands.CMD_MT_KEEPALIVE)
                     udp.SendTo(CommandsClass.MakeCmd(eHeadTypes.BASIC, (int)eRespCommands.RESP_KEEPALIVE, "", ""), from);
