@@ -76,6 +76,7 @@ namespace DiagHead
             if (key.GetValue("NetworkPrefix") == null)
                 key.SetValue("NetworkPrefix", "192.168.68.");
             sNetworkPrefix = (string)key.GetValue("NetworkPrefix", "192.168.68.");
+            key.Close();
         }
 
         private void SaveSettings()
@@ -85,6 +86,7 @@ namespace DiagHead
             key.SetValue("HeadColor", (int)HeadParams.cColor);
             key.SetValue("SignalQuality", HeadParams.iSignalQuality);
             key.SetValue("Version", HeadParams.iVersion);
+            key.Close();
         }
 
         private void startToolStripMenuItem_Click(object sender, EventArgs e)
@@ -120,7 +122,7 @@ namespace DiagHead
                                 sNetworkMask = "0.0.0.0";
                 
                             if (sGW != null)
-                                sGateway = sGW[i];
+                                sGateway = sGW[0];
                             else
                                 sGateway = "0.0.0.0";
 
@@ -180,6 +182,8 @@ namespace DiagHead
 
         private delegate void LogListDelegate(string str);
         private delegate void StopButtonProcessDelegate();
+        private delegate void LedStatusDelegate(Image image);
+        private delegate void ConnectionStatusDelegate(string str);
 
         private void MainForm_Load(object sender, EventArgs e)
         {
@@ -190,6 +194,16 @@ namespace DiagHead
         private void AddLogList(string str)
         {
             LogList.Items.Add(str);
+        }
+
+        private void SetLedStatus(Image image)
+        {
+            LedStatus.Image = image;
+        }
+
+        private void SetConnectionStatus(string str)
+        {
+            ConnectionStatus.Text = str;
         }
 
         private void UDPWorker_DoWork(object sender, DoWorkEventArgs e)
@@ -266,9 +280,9 @@ namespace DiagHead
             {
                 case (int)eCommands.CMD_MT_TEST:
                     LogList.Invoke(new LogListDelegate(AddLogList), "Received CMD_MT_TEST");
-                    LedStatus.Image = Properties.Resources.LedOn;
+                    this.Invoke(new LedStatusDelegate(SetLedStatus), Properties.Resources.LedOn);
                     Thread.Sleep(300);
-                    LedStatus.Image = Properties.Resources.LedOff;
+                    this.Invoke(new LedStatusDelegate(SetLedStatus), Properties.Resources.LedOff);
                     Thread.Sleep(300);
                     break;
                 case (int)eCommands.CMD_MT_SETCOLOR:
@@ -369,7 +383,7 @@ namespace DiagHead
                     return;
                 LogList.Invoke(new LogListDelegate(AddLogList), ex.Message);
                 MessageBox.Show(ex.Message, "Error!!", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                this.Invoke(new StopButtonProcessDelegate(StopButtonProcess));
+                this.Invoke(new EventHandler(StopButton_Click), this, EventArgs.Empty);
             }
         }
 
@@ -383,7 +397,7 @@ namespace DiagHead
                 TCPSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 TCPSocket.Connect(new IPEndPoint(UDPRemote.Address, 1111));
                 bConnected = true;
-                ConnectionStatus.Text = "Connected";
+                this.Invoke(new ConnectionStatusDelegate(SetConnectionStatus), "Connected");
                 TCPSocket.BeginReceive(TCPRecvBuf, TCPRecvOffset, 1024-TCPRecvSize, SocketFlags.None, new AsyncCallback(OnRecvTCP), null);
                 TCPThreadEnd.WaitOne();
             }
@@ -391,7 +405,7 @@ namespace DiagHead
             {
                 LogList.Invoke(new LogListDelegate(AddLogList), ex.Message);
                 MessageBox.Show(ex.Message, "Error!!!", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                this.Invoke(new StopButtonProcessDelegate(StopButtonProcess));
+                this.Invoke(new EventHandler(StopButton_Click), this, EventArgs.Empty);
             }
             finally
             {
@@ -409,7 +423,7 @@ namespace DiagHead
                     UDPMTSocket.Close();
                     UDPMTSocket = null;
                 }
-                ConnectionStatus.Text = "Disconnected";
+                this.Invoke(new ConnectionStatusDelegate(SetConnectionStatus), "Disconnected");
                 TCPThread = null;
                 bSendKeepalive = false;
             }
@@ -456,6 +470,8 @@ namespace DiagHead
                     break;
                 case (int)eCommands.CMD_MT_ACTIVATEMESTECHNIC:
                     LogList.Invoke(new LogListDelegate(AddLogList), "Received CMD_MT_ACTIVATEMESTECHNIC");
+                    if (UDPMTSocket != null)
+                        UDPMTSocket.Close();
                     UDPMTSocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                     LogList.Invoke(new LogListDelegate(AddLogList), "Sending RES_ACTIVATEMESTECHNIC");
                     TCPSocket.Send(CommandsClass.MakeCmd(HeadParams.HeadType, (int)eRespCommands.RESP_ACTIVATEMESTECHNIC,
@@ -555,7 +571,7 @@ namespace DiagHead
                     return;
                 LogList.Invoke(new LogListDelegate(AddLogList), ex.Message);
                 MessageBox.Show(ex.Message, "Error!!!!", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                this.Invoke(new StopButtonProcessDelegate(StopButtonProcess));
+                this.Invoke(new EventHandler(StopButton_Click), this, EventArgs.Empty);
             }
         }
 

@@ -19,6 +19,8 @@ namespace DiagHead.Tests
         private static Control ui;
         public static readonly Host Host = new Host(IPAddress.Parse("127.0.0.2"));
         public readonly MainForm Form;
+        // Set when the status strip (LED or connection status) is changed off the UI thread.
+        public bool StatusChangedOffUIThread;
 
         static Head()
         {
@@ -50,6 +52,7 @@ namespace DiagHead.Tests
             if (name != null)
                 Settings.SetValue(name, value);
             Form = On(() => { MainForm form = new MainForm(); form.Show(); return form; });
+            On(() => Form.Controls["StatusStrip"]).Invalidated += (s, e) => StatusChangedOffUIThread |= Form.InvokeRequired;
             while (Host.Frames.TryTake(out _)) { }
         }
 

@@ -1,6 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Windows.Forms;
 using Xunit;
 
@@ -22,6 +26,7 @@ namespace DiagHead.Tests
                     images.Add(led.Image);
                 Assert.Contains("Received CMD_MT_TEST", head.Log);
                 Assert.Equal(3, images.Count);
+                Assert.False(head.StatusChangedOffUIThread);
             }
         }
 
@@ -56,6 +61,23 @@ namespace DiagHead.Tests
             string[] frames = Head.Expect("RESP_CONNECT [127.0.0.1 HOSTDATA 7]", "TCP connection from 127.0.0.1");
             Assert.StartsWith("UDP 127.0.0.2:1110 from 127.0.0.1:1110", frames[0]);
             Head.Until(() => head.Status == "Connected");
+        }
+
+        [Fact]
+        public void ConnectThatFailsStopsTheHead()
+        {
+            using (Head head = new Head())
+            using (Socket other = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            {
+                head.Run();
+                // CMD_MT_CONNECT from 127.0.0.3, where no host listens on TCP port 1111.
+                other.Bind(new IPEndPoint(IPAddress.Parse("127.0.0.3"), 1110));
+                other.SendTo(Encoding.ASCII.GetBytes("#00001A0006HOSTDATA 704CA\r"), new IPEndPoint(IPAddress.Loopback, 1110));
+                Form box = Head.Until(() => Head.On(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Error!!!")));
+                box.Invoke(new Action(box.Close));
+                Head.ExpectNone("CMD_MT_FREE", 1500);
+                Assert.True(head.Item("RunButton").Enabled);
+            }
         }
 
         [Fact]
@@ -106,6 +128,7 @@ namespace DiagHead.Tests
                 Head.Host.Send("CMD_MT_DISCONNECT");
                 Head.Expect("TCP connection closed");
                 Head.Until(() => head.Status == "Disconnected");
+                Assert.False(head.StatusChangedOffUIThread);
                 Head.Expect("CMD_MT_FREE");
 
                 Head.Host.Send("CMD_MT_CONNECT HOSTDATA 7");
