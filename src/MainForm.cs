@@ -218,8 +218,8 @@ namespace DiagHead
                 UDPSocket.Bind(new IPEndPoint(IPAddress.Parse(sSystemIP), 1110));
                 UDPRemote = new IPEndPoint(IPAddress.Broadcast, 1110);
                 UDPSender = new IPEndPoint(IPAddress.Any, 0);
-                EndPoint eSender = (EndPoint)UDPSender;
-                UDPSocket.BeginReceiveFrom(UDPRecvBuf, UDPRecvOffset, 1024-UDPRecvSize, SocketFlags.None, ref eSender, new AsyncCallback(OnRecvUDP), null);
+                EndPoint eSender = UDPSender;
+                UDPSocket.BeginReceiveFrom(UDPRecvBuf, UDPRecvOffset, UDPRecvBuf.Length - UDPRecvSize, SocketFlags.None, ref eSender, new AsyncCallback(OnRecvUDP), null);
 
                 while (!UDPWorker.CancellationPending)
                 {
@@ -348,7 +348,7 @@ namespace DiagHead
         {
             try
             {
-                EndPoint eSender = (EndPoint)UDPSender;
+                EndPoint eSender = UDPSender;
                 int iLen = UDPSocket.EndReceiveFrom(ar, ref eSender);
                 if (iLen > 0)
                 {
@@ -374,7 +374,7 @@ namespace DiagHead
                     }
                     UDPSender = new IPEndPoint(IPAddress.Any, 0);
                     eSender = UDPSender;
-                    UDPSocket.BeginReceiveFrom(UDPRecvBuf, UDPRecvOffset, 1024 - UDPRecvSize, SocketFlags.None, ref eSender, new AsyncCallback(OnRecvUDP), null);
+                    UDPSocket.BeginReceiveFrom(UDPRecvBuf, UDPRecvOffset, UDPRecvBuf.Length - UDPRecvSize, SocketFlags.None, ref eSender, new AsyncCallback(OnRecvUDP), null);
                 }
             }
             catch (Exception ex)
@@ -398,7 +398,7 @@ namespace DiagHead
                 TCPSocket.Connect(new IPEndPoint(UDPRemote.Address, 1111));
                 bConnected = true;
                 this.Invoke(new ConnectionStatusDelegate(SetConnectionStatus), "Connected");
-                TCPSocket.BeginReceive(TCPRecvBuf, TCPRecvOffset, 1024-TCPRecvSize, SocketFlags.None, new AsyncCallback(OnRecvTCP), null);
+                TCPSocket.BeginReceive(TCPRecvBuf, TCPRecvOffset, TCPRecvBuf.Length - TCPRecvSize, SocketFlags.None, new AsyncCallback(OnRecvTCP), null);
                 TCPThreadEnd.WaitOne();
             }
             catch (Exception ex)
@@ -561,7 +561,7 @@ namespace DiagHead
                         else
                             break;
                     }
-                    TCPSocket.BeginReceive(TCPRecvBuf, TCPRecvOffset, 1024 - TCPRecvSize, SocketFlags.None, new AsyncCallback(OnRecvTCP), null);
+                    TCPSocket.BeginReceive(TCPRecvBuf, TCPRecvOffset, TCPRecvBuf.Length - TCPRecvSize, SocketFlags.None, new AsyncCallback(OnRecvTCP), null);
                 }
             }
 
